@@ -214,7 +214,7 @@ public class Card : MonoBehaviour {
         anchor = cAnchor;
         initPos = pos;
         curPos = pos;
-        if (cAnchor.anchorType == CardAnchor.Type.Row) {
+        if (cAnchor.layoutType == CardAnchor.Type.Row) {
             isBound = true;
         }
         else {

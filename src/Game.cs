@@ -508,9 +508,8 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                 AudioPlayer.instance.playSound(Global.GameSound.button.ToString());
                 {
                     canhint = false;
-                    // Hints are allowed only when none of cards 0..50 is moving; index 51 is not
-                    // checked.
-                    for (int i = 0; i < 51; i++)
+                    // Hints are allowed only when none of the cards is moving.
+                    for (int i = 0; i < cards.Length; i++)
                     {
                         canhint = canhint || cards[i].IsMoving;
                     }
@@ -1124,8 +1123,8 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
 
     public void reduceScore(int reduceScore)
     {
-        // reduceScore subtracts its argument, so the timer's call with -2 adds 2 points every 10
-        // seconds while the score is not in Vegas mode.
+        // reduceScore subtracts its argument, so the timer's call with 2 takes 2 points off every
+        // 10 seconds while the score is not in Vegas mode.
         gameScore -= reduceScore;
         if (gameScore < 0)
         {
@@ -1180,7 +1179,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
     private IEnumerator reduceScore()
     {
         yield return new WaitForSeconds(10f);
-        reduceScore(-2);
+        reduceScore(2);
         startReduceScoreTimer();
     }
 
@@ -1431,6 +1430,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
 
     public void updateRuleVegas(bool vegas)
     {
+        LocalDB.updateSolitaireRuleVegas(vegas);
     }
 
     public int[] getRankScore()

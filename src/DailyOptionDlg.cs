@@ -1,0 +1,4 @@
+// Options of a daily game; it only opens and closes.
+public class DailyOptionDlg : BaseUI
+{
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+
+public class MsgFacade
+{
+    private static List<MsgMediator> mediators = new List<MsgMediator>();
+
+    public static void registorMediator(MsgMediator mediator)
+    {
+        // A reloaded scene's Game takes the place of the destroyed one.
+        mediators.RemoveAll(m => m.GetType() == mediator.GetType());
+        mediators.Add(mediator);
+    }
+
+    // Every registered mediator hears every message and picks the ones it knows.
+    public static void sendMsg(MsgDefine.MsgID id, object body, Action action = null)
+    {
+        for (int i = 0; i < mediators.Count; i++)
+        {
+            mediators[i].handleMsg(id, body, action);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+public interface MsgMediator
+{
+    void handleMsg(MsgDefine.MsgID msgId, object body, Action action);
+}

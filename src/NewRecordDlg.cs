@@ -1,0 +1,9 @@
+public class NewRecordDlg : BaseUI
+{
+    // Closing the win screen deals the next game.
+    public void onClose()
+    {
+        hide();
+        Game.instance.StartGame();
+    }
+}

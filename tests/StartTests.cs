@@ -1,0 +1,24 @@
+using System.Linq;
+using Xunit;
+using static Harness;
+
+public class StartTests
+{
+    [Fact]
+    public void FirstStartShowsDailyAndEscapeDeals()
+    {
+        var output = Play(NewData(), 1, "key escape");
+        var start = output.Substring(0, output.IndexOf("> key escape"));
+        Assert.Contains("DailyDlg", Line(LastBoard(start), "dialogs:"));
+        var board = LastBoard(output);
+        Assert.Equal(24, Pile(board, 0).Length);
+        for (int k = 1; k <= 7; k++)
+        {
+            var column = Pile(board, 5 + k);
+            Assert.Equal(k, column.Length);
+            Assert.Equal(k - 1, column.Count(c => c == "##"));
+            Assert.NotEqual("##", column[k - 1]);
+        }
+        Assert.StartsWith("score 0 | moves 0 | time 00:00", Line(board, "score"));
+    }
+}
