@@ -246,6 +246,15 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
             curMsgId = MsgDefine.MsgID.None;
             switch (msgId)
             {
+            case MsgDefine.MsgID.ShowGameOptionDlg:
+                gameOptionDlg.hide(null);
+                break;
+            case MsgDefine.MsgID.ShowInputNameDlg:
+                inputNameDlg.hide(null);
+                break;
+            case MsgDefine.MsgID.ShowQuitDlg:
+                quitDlg.hide(null);
+                break;
             case MsgDefine.MsgID.ShowHelpDlg:
                 helpDlg.hide(null);
                 break;

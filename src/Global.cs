@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,11 +39,11 @@ public class Global : MonoBehaviour
         instance = this;
         system = FindObjectOfType<EventSystem>();
         dailydata = JsonMapper.ToObject<Dictionary<string, DailyOfMonthData>>(PlayerPrefs.GetString("DailyData", "{}"));
-        DateTime today = DateTime.Today;
-        string month = today.ToString("yyyyMM");
+        // Game reads the current daily month (today's unless another was chosen) directly.
+        string month = LocalDB.getCurDailyData();
         if (!dailydata.ContainsKey(month))
         {
-            dailydata[month] = new DailyOfMonthData(today.Year, today.Month);
+            dailydata[month] = new DailyOfMonthData(int.Parse(month.Substring(0, 4)), int.Parse(month.Substring(4)));
         }
     }
 
