@@ -1052,6 +1052,8 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
 
     public void resetUI()
     {
+        // The last game's score timer stops with its clock; the next tap starts both again.
+        stopReduceScoreTimer();
         timerStarted = false;
         timerText.text = "00:00";
         gameTime = 0.0f;

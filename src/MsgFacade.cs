@@ -7,8 +7,6 @@ public class MsgFacade
 
     public static void registorMediator(MsgMediator mediator)
     {
-        // A reloaded scene's Game takes the place of the destroyed one.
-        mediators.RemoveAll(m => m.GetType() == mediator.GetType());
         mediators.Add(mediator);
     }
 

@@ -13,9 +13,12 @@ public static class Harness
     public static string NewData() => Directory.CreateTempSubdirectory("solitaire").FullName;
 
     // Everything the player printed for these commands.
-    public static string Play(string data, int seed, params string[] commands)
+    public static string Play(string data, int seed, params string[] commands) => Play(data, $"--seed {seed}", commands);
+
+    // The same with other player arguments, e.g. "--seed 1 --test-animation Circle 0".
+    public static string Play(string data, string args, params string[] commands)
     {
-        var p = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "player.dll")}\" --data \"{data}\" --seed {seed}")
+        var p = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "player.dll")}\" --data \"{data}\" {args}")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
@@ -40,4 +43,7 @@ public static class Harness
 
     // The cards of anchor i, bottom to top.
     public static string[] Pile(string[] board, int i) => Line(board, $"[{i}] ").Split(": ")[1].Split(' ').Where(c => c != "-").ToArray();
+
+    // The board printed after each command ([0]: the start, [k]: after the k-th command).
+    public static string[][] Steps(string output) => output.Split("\n> ").Select(LastBoard).ToArray();
 }

@@ -21,4 +21,16 @@ public class StartTests
         }
         Assert.StartsWith("score 0 | moves 0 | time 00:00", Line(board, "score"));
     }
+
+    [Fact]
+    public void EscapeSavesAndTheNextStartResumes()
+    {
+        var data = NewData();
+        var output = Play(data, 1, "key escape", "tap 0", "key escape", "tap 0");
+        var board = LastBoard(output);
+        Assert.Equal(23, Pile(board, 0).Length);
+        Assert.NotEqual("##", Assert.Single(Pile(board, 1)));
+        Assert.DoesNotContain("> tap", output[output.LastIndexOf("> key escape")..]);
+        Assert.Equal(board.Take(15), LastBoard(Play(data, 2)).Take(15));
+    }
 }
