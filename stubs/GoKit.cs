@@ -2,14 +2,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum GoShakeType { Position, Scale, Eulers }
+public enum GoShakeType { Scale }
 
 public class GoTweenConfig
 {
     internal Vector3 amount;
     internal int frameMod = 1;
 
-    public GoTweenConfig shake(Vector3 shakeMagnitude, GoShakeType shakeType = GoShakeType.Position, int frameMod = 1, bool useLocalProperties = false)
+    public GoTweenConfig shake(Vector3 shakeMagnitude, GoShakeType shakeType, int frameMod = 1, bool useLocalProperties = false)
     {
         amount = shakeMagnitude;
         this.frameMod = frameMod;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,64 +15,34 @@ namespace UnityEngine
         public virtual string name { get => n; set => n = value; }
 
         // As in Unity, a destroyed object equals null.
-        public static implicit operator bool(Object o) => !(o is null) && !o.dead;
         public static bool operator ==(Object a, Object b) => a is null || a.dead ? b is null || b.dead : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => base.Equals(o);
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type t) => Component.all.FirstOrDefault(c => t.IsInstanceOfType(c) && c.go.activeInHierarchy);
 
-        public static void Destroy(Object o)
+        public static void Destroy(Component c)
         {
-            if (o is GameObject g)
-            {
-                g.tr.sibs.Remove(g.tr);
-                Kill(g);
-            }
-            else if (o is Component c)
-            {
-                c.go.comps.Remove(c);
-                Die(c);
-            }
-        }
-
-        static void Kill(GameObject g)
-        {
-            g.dead = true;
-            foreach (var c in g.comps.ToArray()) Die(c);
-            foreach (var k in g.tr.kids.ToArray()) Kill(k.go);
-        }
-
-        static void Die(Component c)
-        {
-            if (c is MonoBehaviour m)
-            {
-                m.StopAllCoroutines();
-                if (m.awoken) m.Call("OnDestroy");
-            }
+            c.go.comps.Remove(c);
+            if (c is MonoBehaviour m) m.StopAllCoroutines();
             c.dead = true;
             Component.all.Remove(c);
         }
 
         // Copies the whole object with its children and components; references into the copy are
         // remapped to the copy's counterparts, then the copy wakes if it is active.
-        static Object Clone(Object o, Transform parent)
+        static Object Clone(Object o)
         {
             var g = o is Component oc ? oc.go : (GameObject)o;
             var map = new Dictionary<Object, Object>();
             var r = Copy(g, map);
             r.name += "(Clone)";
-            if (parent != null) r.tr.SetParent(parent, false);
-            else
-            {
-                r.tr.localPosition = g.tr.position;
-                r.tr.localRotation = g.tr.rotation;
-            }
+            r.tr.localPosition = g.tr.position;
+            r.tr.localRotation = g.tr.rotation;
             foreach (var e in map)
                 if (e.Key is Component c && !(c is Transform)) CopyFields(c, (Component)e.Value, map);
             if (r.activeInHierarchy) GameObject.Wake(r);
@@ -94,12 +63,12 @@ namespace UnityEngine
             return n;
         }
 
-        // Serialized fields as Unity copies them: public or [SerializeField] ones of game scripts, all of the engine's own.
+        // Serialized fields as Unity copies them: public ones of game scripts, all of the engine's own.
         static void CopyFields(Component a, Component b, Dictionary<Object, Object> map)
         {
             for (var t = a.GetType(); t != typeof(Object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || t.Assembly == typeof(Object).Assembly || f.IsDefined(typeof(SerializeField))))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || t.Assembly == typeof(Object).Assembly))
                         f.SetValue(b, Remap(f.GetValue(a), map));
         }
 
@@ -226,7 +195,6 @@ namespace UnityEngine
         public Transform transform => go.tr;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
@@ -285,8 +253,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = this };
-            c.stack.Push(routine);
+            var c = new Coroutine { owner = this, routine = routine };
             Coroutine.all.Add(c);
             c.Step();
             return c;
@@ -325,33 +292,20 @@ namespace UnityEngine
         internal string method;
         internal bool done;
         internal int frame;
-        internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        object wait;
+        internal IEnumerator routine;
         double wake;
 
-        internal bool Ready => wait is Coroutine c ? c.done : Time.now >= wake - 1e-6;
+        internal bool Ready => Time.now >= wake - 1e-6;
 
-        // Runs to the next yield; a yielded IEnumerator runs nested, WaitForSeconds waits on game time.
+        // Runs to the next yield; WaitForSeconds waits on game time.
         internal void Step()
         {
             frame = Time.frameCount;
             try
             {
-                while (!done && stack.Count > 0)
+                if (!done && routine.MoveNext())
                 {
-                    var e = stack.Peek();
-                    if (!e.MoveNext())
-                    {
-                        stack.Pop();
-                        continue;
-                    }
-                    if (e.Current is IEnumerator n)
-                    {
-                        stack.Push(n);
-                        continue;
-                    }
-                    wait = e.Current;
-                    wake = wait is WaitForSeconds w ? Time.now + w.seconds : 0;
+                    wake = routine.Current is WaitForSeconds w ? Time.now + w.seconds : 0;
                     return;
                 }
             }
@@ -377,7 +331,7 @@ namespace UnityEngine
                 if (!m.started && m.Live)
                 {
                     m.started = true;
-                    if (m.Call("Start") is IEnumerator e) m.StartCoroutine(e);
+                    m.Call("Start");
                 }
             foreach (var m in ms)
                 if (m.started && m.Live) m.Call("Update");
@@ -468,12 +422,7 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = (localRotation * q).normalized;
-            else rotation = (q * rotation).normalized;
-        }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => localRotation = (localRotation * Quaternion.AngleAxis(angle, axis)).normalized;
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = (localRotation * Quaternion.Euler(xAngle, yAngle, zAngle)).normalized;
 
@@ -525,20 +474,17 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
 
-    // Records what would be heard.
+    // Nothing is heard here.
     public class AudioSource : Behaviour
     {
-        public AudioClip clip, lastOneShot;
+        public AudioClip clip;
         public bool loop;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Animator : MonoBehaviour
     {
-        Dictionary<string, int> ints = new Dictionary<string, int>();
         List<(int value, float seconds, string message)> events = new List<(int, float, string)>();
 
         // Stand-in only: the clip of state value sends message to this object seconds after it starts.
@@ -546,7 +492,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value)
         {
-            ints[name] = value;
             foreach (var e in events)
                 if (e.value == value) StartCoroutine(Fire(e.seconds, e.message));
         }
@@ -566,11 +511,10 @@ namespace UnityEngine
     }
 
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4 }
-    public enum Space { World, Self }
+    public enum Space { Self }
     public enum KeyCode { None = 0, Escape = 27 }
 
     public class HideInInspectorAttribute : Attribute { }
-    public class SerializeField : Attribute { }
 
     public class RequireComponent : Attribute
     {
@@ -615,15 +559,12 @@ namespace UnityEngine
             return s;
         }
 
-        public static float value => Next() / (float)uint.MaxValue;
         public static int Range(int min, int max) => max <= min ? min : min + (int)(Next() % (uint)(max - min));
-        public static float Range(float min, float max) => min + (max - min) * value;
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
         public static void LogException(Exception exception) => Console.WriteLine(exception);
     }
@@ -646,10 +587,8 @@ namespace UnityEngine
         static string Get(string key, char type) => D.TryGetValue(key, out var v) && v[0] == type ? v.Substring(1) : null;
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string v ? int.Parse(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static void SetInt(string key, int value) => D[key] = "i" + value;
-        public static void SetFloat(string key, float value) => D[key] = "f" + value.ToString("R", CultureInfo.InvariantCulture);
         public static void SetString(string key, string value) => D[key] = "s" + value;
         public static bool HasKey(string key) => D.ContainsKey(key);
         public static void DeleteKey(string key) => D.Remove(key);
@@ -663,15 +602,11 @@ namespace UnityEngine
 
     public static class Resources
     {
-        // Text assets shipped beside the program in Resources/.
+        // Text assets shipped beside the program in Resources/ (.xml files).
         public static T Load<T>(string path) where T : Object
         {
-            foreach (var ext in new[] { ".xml", ".txt", ".json" })
-            {
-                var f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-                if (File.Exists(f)) return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) } as T;
-            }
-            return null;
+            var f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".xml");
+            return File.Exists(f) ? new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) } as T : null;
         }
     }
 
@@ -704,8 +639,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
-        public static Color red => new Color(1, 0, 0);
     }
 
     public static class Mathf
@@ -715,7 +648,6 @@ namespace UnityEngine
         public static int Abs(int i) => Math.Abs(i);
         public static float Min(float a, float b) => Math.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static int Max(int a, int b) => Math.Max(a, b);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
@@ -726,8 +658,6 @@ namespace UnityEngine
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
     }
 
     public struct Vector2
@@ -735,25 +665,16 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 up => new Vector2(0, 1);
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => Mathf.Sqrt(sqrMagnitude);
-        public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => a * d;
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override bool Equals(object o) => o is Vector2 v && this == v;
-        public override int GetHashCode() => (x, y).GetHashCode();
         public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
@@ -775,14 +696,9 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-        public override bool Equals(object o) => o is Vector3 v && this == v;
-        public override int GetHashCode() => (x, y, z).GetHashCode();
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
