@@ -29,7 +29,7 @@ public static class Scene
         canvas.worldCamera = new GameObject("Camera").AddComponent<Camera>();
         Add<EventSystem>("EventSystem", rt);
         Add<Global>("Global", rt).nums = Sprites("num", 13, 1);
-        Add<AudioPlayer>("AudioPlayer", rt);
+        Add<AudioPlayer>("AudioPlayer", rt).clips = AudioPlayer.soundNames.Select(n => new AudioClip(n)).ToArray();
         Add<LanguageSelect>("LanguageSelect", rt);
         var game = Add<Game>("Game", rt);
         var gt = game.transform;

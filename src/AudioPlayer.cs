@@ -7,6 +7,8 @@ public class AudioPlayer : MonoBehaviour
     public static AudioPlayer instance;
     // Global.GameSound names, then Global.GameMusic names; indices are positions here.
     public static List<string> soundNames = new List<string>(Enum.GetNames(typeof(Global.GameSound)));
+    // The scene's clips, in soundNames order.
+    public AudioClip[] clips;
 
     // One source per name, so a sound can be stopped by name; music has its own looping source.
     private AudioSource[] sources;
@@ -26,8 +28,7 @@ public class AudioPlayer : MonoBehaviour
         for (int i = 0; i < sources.Length; i++)
         {
             sources[i] = gameObject.AddComponent<AudioSource>();
-            sources[i].clip = new AudioClip();
-            sources[i].clip.name = soundNames[i];
+            sources[i].clip = clips[i];
         }
     }
 

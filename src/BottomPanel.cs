@@ -38,7 +38,7 @@ public class BottomPanel : MonoBehaviour
     {
         foreach (ButtonAnimation button in buttons.GetComponentsInChildren<ButtonAnimation>())
         {
-            button.OnEnter(gameObject, null);
+            button.OnEnter(gameObject, "");
         }
     }
 

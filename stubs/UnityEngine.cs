@@ -472,7 +472,11 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    public class AudioClip : Object { }
+    public class AudioClip : Object
+    {
+        // As in Unity, scripts make no clips: the scene (the start program) has them.
+        internal AudioClip(string name) => this.name = name;
+    }
 
     // Nothing is heard here.
     public class AudioSource : Behaviour

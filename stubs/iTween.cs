@@ -23,6 +23,8 @@ public class iTween : MonoBehaviour
     // A new tween replaces a running one of the same kind on the object, as iTween does.
     static void Add(GameObject target, Hashtable args, bool scale)
     {
+        // iTween asks every value for its type, so a null value fails here as it does there.
+        foreach (var v in args.Values) v.GetType();
         foreach (var t in target.GetComponents<iTween>())
             if (t.scale == scale) Destroy(t);
         var tween = target.AddComponent<iTween>();
