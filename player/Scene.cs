@@ -147,12 +147,11 @@ public static class Scene
         animator.AddEvent(1, 0.2f, "所有进场动画播放完毕");
         animator.AddEvent(4, 0.2f, "所有出场动画播放完毕");
         var ctrl = content.AddComponent<AnimatorControler>();
-        ctrl.动画 = animator;
         ctrl.界面 = ui;
         ctrl.出场动画延时 = 0;
         ctrl.普通动画延时 = 0.3f;
         ctrl.最后一个进场动画 = ctrl.最后一个出场动画 = true;
-        content.AddComponent<FadeInAnimation>().group = content.AddComponent<CanvasGroup>();
+        content.AddComponent<FadeInAnimation>();
         foreach (var f in type.GetFields().Where(f => !f.IsStatic))
         {
             if (f.FieldType == typeof(GameObject)) f.SetValue(ui, Make(f.Name, content.transform));
