@@ -1,4 +1,4 @@
-// Stands in for LitJsonX, the game's JSON helper: hands ToJson and ToObject on to the LitJson package.
+// Stands in for LitJsonX, an outside library's JSON namespace: hands ToJson and ToObject on to the LitJson package.
 namespace LitJsonX
 {
     public static class JsonMapper
