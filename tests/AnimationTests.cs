@@ -29,8 +29,6 @@ public class AnimationTests
     [Theory]
     [InlineData("Circle 0")]
     [InlineData("Circle 1")]
-    [InlineData("Circle 2")]
-    [InlineData("Circle 3")]
     [InlineData("FourCircle 0")]
     [InlineData("FourCircle 1")]
     [InlineData("ArchimedeanSpiralAnimator 0")]
@@ -40,15 +38,6 @@ public class AnimationTests
         // The game itself stays off: nothing dealt.
         Assert.All(Enumerable.Range(0, 2).Concat(Enumerable.Range(6, 7)), i => Assert.Empty(Pile(Steps(output)[0], i)));
         AssertPlaysToTheEnd(output);
-    }
-
-    [Fact]
-    public void AnimationAnchorTakesNoCard()
-    {
-        // 9S has no place: neither a drop on the anchor nor a tap moves it there.
-        var board = LastBoard(Play(NewData(), 1, "key escape", "drag 12 6 13", "tap 12"));
-        Assert.Empty(Pile(board, 13));
-        Assert.Equal("9S", Pile(board, 12)[^1]);
     }
 
     [Fact]

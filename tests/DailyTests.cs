@@ -8,11 +8,6 @@ public class DailyTests
 {
     static readonly DateTime Today = DateTime.Today;
 
-    // The board printed before the last time this command was given.
-    static string[] Before(string output, string command) => LastBoard(output.Substring(0, output.LastIndexOf("> " + command)));
-
-    static string[] Cards(string[] board) => Enumerable.Range(0, 13).Select(i => Line(board, $"[{i}] ")).ToArray();
-
     static bool DealFile(string data, int day) => File.Exists(Path.Combine(data, "Daily", $"Solitaire{new DateTime(Today.Year, Today.Month, day):yyyyMMdd}True.txt"));
 
     [Fact]
@@ -27,7 +22,7 @@ public class DailyTests
         var start = Before(output, "call");
         Assert.DoesNotContain("DailyDlg", Line(start, "dialogs:"));
         Assert.Equal(24, Pile(start, 0).Length);
-        Assert.Equal(Cards(first), Cards(LastBoard(output)));
+        Assert.Equal(Piles(first), Piles(LastBoard(output)));
     }
 
     [Fact]
@@ -79,7 +74,7 @@ public class DailyTests
         Assert.Contains("DailyDlg", Line(Before(output, "key escape"), "dialogs:"));
         var board = LastBoard(output);
         Assert.DoesNotContain("DailyDlg", Line(board, "dialogs:"));
-        Assert.Equal(Cards(Before(output, "click Daily")), Cards(board));
+        Assert.Equal(Piles(Before(output, "click Daily")), Piles(board));
         Assert.Contains("moves 1 ", Line(board, "score"));
     }
 }

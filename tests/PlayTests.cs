@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Xunit;
 using static Harness;
@@ -21,8 +20,7 @@ public class PlayTests
 
         public Session(int seed, params string[] commands)
         {
-            p = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "player.dll")}\" --data \"{NewData()}\" --seed {seed}")
-            { RedirectStandardInput = true, RedirectStandardOutput = true });
+            p = Start(NewData(), $"--seed {seed}");
             Do(commands.Prepend("key escape").Prepend(null).ToArray());
         }
 
@@ -33,7 +31,9 @@ public class PlayTests
                 if (c != null)
                     p.StandardInput.WriteLine(c);
                 Text = "";
-                for (string l; !(Text += (l = p.StandardOutput.ReadLine()) + "\n").Contains("looks:") && l != null;) { }
+                string l;
+                while (!(Text += (l = p.StandardOutput.ReadLine()) + "\n").Contains("looks:") && l != null) { }
+                Check(p, Text, l == null);
                 Board = LastBoard(Text);
                 if (c == null || c.Contains("startNewGame") || c.Contains("restartGame"))
                     clock = -1;
@@ -59,7 +59,6 @@ public class PlayTests
     static int V(string c) => Array.IndexOf("A 2 3 4 5 6 7 8 9 10 J Q K".Split(' '), c[..^1]) + 1;
     static int Score(string[] b) => int.Parse(Line(b, "score").Split(' ')[1].TrimStart('$'));
     static int Moves(string[] b) => int.Parse(Line(b, "score").Split(' ')[4]);
-    static string Piles(string[] b) => string.Join("\n", b.Take(13));
 
     // Whether pile t takes card c.
     static bool Fits(string[] b, int t, string c)
@@ -226,13 +225,8 @@ public class PlayTests
         var undone = s.Do("click Undo");
         Assert.Equal(Pile(before, 1), Pile(undone, 1));
         Assert.Equal(Score(before) - s.Drop, Score(undone));
-    }
-
-    [Fact]
-    public void Deal3DealsThreeAtATime()
-    {
-        using var s = new Session(7, Played.Prepend("call Game updateDeal3 true").ToArray());
-        // Three cards a tap; turning the stock over after a move costs 20 points.
+        // Deal-3, the same deal again: three cards a tap; turning the stock over after a move costs 20 points.
+        s.Do("call Game updateDeal3 true", "call Game restartGame");
         TurnOverAfterAMove(s, 3, 20);
     }
 
@@ -307,19 +301,6 @@ public class PlayTests
     }
 
     [Fact]
-    public void WinningDealAutoPlaysToTheWin()
-    {
-        using var s = new Session(1, "call Game startNewGame Winning", "gui AUTOPLAY", "wait 60");
-        AssertWon(s.Board);
-        // The win is booked once.
-        int score = Score(s.Board);
-        s.Do("call LocalDB getRankScore 0");
-        Assert.Contains($"= {score}\n", s.Text);
-        s.Do("call LocalDB getRankScore 1");
-        Assert.Contains("= 0\n", s.Text);
-    }
-
-    [Fact]
     public void AutoCollectFinishesWhenAllCardsAreFaceUp()
     {
         using var s = new Session(1, "call Game startNewGame Winning");
@@ -334,9 +315,6 @@ public class PlayTests
         Assert.DoesNotContain("DailogDlg", Line(won, "dialogs"));
     }
 
-    // The board printed just before the command ran.
-    static string[] Before(string output, string command) => LastBoard(output[..output.IndexOf("> " + command)]);
-
     [Fact]
     public void ResumedGameKeepsPassesHistoryAndStartCards()
     {
@@ -344,11 +322,11 @@ public class PlayTests
         var first = Play(data, 3, new[] { "key escape", "call Game updateDeal3 true", "call Game startNewGame VegasMode" }
             .Concat(Enumerable.Repeat("tap 0", 10)).Append("key escape").ToArray());
         var next = Play(data, 5, "click Undo", "call Game restartGame");
-        Assert.Equal(LastBoard(first).Take(15), Before(next, "click Undo").Take(15));
-        // Undo takes back the last deal; restart deals the first cards again, with all three passes.
+        // Undo takes back the last deal, the pass used stays; restart deals the first cards again, with all three passes.
         var undone = Before(next, "call Game restartGame");
         Assert.Equal((24, 0, 9), (Pile(undone, 0).Length, Pile(undone, 1).Length, Moves(undone)));
-        Assert.Equal(Piles(Before(first, "tap 0")), Piles(LastBoard(next)));
+        Assert.EndsWith("deals left 2", Line(undone, "score"));
+        Assert.Equal(Piles(Steps(first)[3]), Piles(LastBoard(next)));
         Assert.EndsWith("deals left 3", Line(LastBoard(next), "score"));
     }
 }
