@@ -90,7 +90,7 @@ public static class Program
     static CardAnchor Anchor(string idx) => Game.instance.solitaireCardAnchors[int.Parse(idx)];
 
     // Where an anchor's next card goes.
-    static Vector3 Spot(CardAnchor a) => a.layoutType == CardAnchor.Type.Row ? a.transform.TransformPoint(a.getCardCount() * a.cardOffset) : a.transform.position;
+    static Vector3 Spot(CardAnchor a) => a.transform.TransformPoint(a.getNextCardPos());
 
     static void Send<T>(GameObject target, Action<T> f) where T : IEventSystemHandler => ExecuteEvents.ExecuteHierarchy<T>(target, null, (h, _) => f(h));
 

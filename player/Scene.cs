@@ -54,6 +54,8 @@ public static class Scene
         game.cardsParent = Make("Cards", gt).transform;
         game.dealPosTrans = Make("DealPos", gt, -300, 250).transform;
         game.movingCard = Add<MoveCard>("MovingCard", gt);
+        game.movingCard.effect = Make("GrabEffect", game.movingCard.transform);
+        game.movingCard.effect.SetActive(false);
         game.smartPrompt = Add<SmartMovePrompt>("SmartMovePrompt", gt);
         var bottom = game.bottomPanel = Add<BottomPanel>("BottomPanel", gt, 0, -300);
         bottom.buttons = Make("Buttons", bottom.transform);

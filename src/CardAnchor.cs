@@ -154,12 +154,12 @@ public class CardAnchor : MonoBehaviour
 
     /// <summary>
     /// AlphaGoAnchor.getCanMovableMinIdx for real cards, its "Dsc means not ascending by one"
-    /// included.
+    /// included; of the waste only the top card moves.
     /// </summary>
     public int getCanMovableMinIdx()
     {
         int minIdx = Mathf.Max(cards.Count - 1, 0);
-        for (int idx = cards.Count - 2; idx >= hiddenCount; idx--)
+        for (int idx = cards.Count - 2; anchorType != AnchorType.DealTo && idx >= hiddenCount; idx--)
         {
             Card next = cards[idx + 1];
             Card pre = cards[idx];
@@ -285,8 +285,8 @@ public class CardAnchor : MonoBehaviour
     }
 
     /// <summary>
-    /// The held run's first card must lie within 40 units of the spot this pile's next card
-    /// would take.
+    /// The held run's first card must lie within 40 units, in this pile's own space, of the spot
+    /// its next card would take.
     /// </summary>
     public bool canDropCard()
     {
@@ -295,8 +295,15 @@ public class CardAnchor : MonoBehaviour
         {
             return false;
         }
-        Vector3 spot = layoutType == Type.Row ? transform.TransformPoint(cardOffset * cards.Count) : transform.position;
-        return Vector2.Distance(run[0].getTrans().position, spot) < 40f;
+        return Vector2.Distance(transform.InverseTransformPoint(run[0].getTrans().position), getNextCardPos()) < 40f;
+    }
+
+    /// <summary>
+    /// Where this pile's next card goes, in the pile's own space.
+    /// </summary>
+    public Vector2 getNextCardPos()
+    {
+        return layoutType == Type.Row ? cardOffset * cards.Count : Vector2.zero;
     }
 
     public void addMovingCard()

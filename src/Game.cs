@@ -1060,7 +1060,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         moveCount = 0;
         if (rules.isVegasMode())
         {
-            // A Vegas game starts 52 in debt; updateScore later clamps negatives to zero.
+            // A Vegas game starts 52 in debt, and its balance keeps its sign.
             gameScore = -52;
         }
         else
@@ -1122,14 +1122,14 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
     }
     public void updateScore(int addScore)
     {
-        // The gain passes through CalScore first, and the total is clamped at zero whether the
-        // change was positive or negative.
+        // The gain passes through CalScore first; outside Vegas the total is clamped at zero
+        // whether the change was positive or negative.
         gameScore += CalScore(addScore);
-        if (gameScore < 0)
+        if (gameScore < 0 && !rules.isVegasMode())
         {
             gameScore = 0;
         }
-        scoreText.text = gameScore.ToString();
+        updateUI();
     }
 
     public void reduceScore(int reduceScore)
@@ -1137,11 +1137,11 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         // reduceScore subtracts its argument, so the timer's call with 2 takes 2 points off every
         // 10 seconds while the score is not in Vegas mode.
         gameScore -= reduceScore;
-        if (gameScore < 0)
+        if (gameScore < 0 && !rules.isVegasMode())
         {
             gameScore = 0;
         }
-        scoreText.text = gameScore.ToString();
+        updateUI();
     }
 
     public void updateUI()

@@ -7,6 +7,9 @@ using UnityEngine;
 /// </summary>
 public class MoveCard : MonoBehaviour
 {
+    // The grab effect: a scene object in this layer, shown under the held run.
+    public GameObject effect;
+
     private CardAnchor anchor;
     private List<Card> cards = new List<Card>();
 
@@ -113,12 +116,19 @@ public class MoveCard : MonoBehaviour
         anchor = null;
     }
 
-    // The scene has no grab effect to place or hide.
+    /// <summary>
+    /// Shows the grab effect at the held run, as the layer's first child so that the held cards,
+    /// which join the layer when the drag begins, are drawn over it.
+    /// </summary>
     public void setEffectPos()
     {
+        effect.transform.SetAsFirstSibling();
+        effect.transform.position = cards[0].getTrans().position;
+        effect.SetActive(true);
     }
 
     public void hideEffect()
     {
+        effect.SetActive(false);
     }
 }

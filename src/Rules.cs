@@ -156,7 +156,8 @@ public class Rules
         int add = 0;
         if (to.anchorType == CardAnchor.AnchorType.SeqSink)
         {
-            add = vegas ? 5 : 10;
+            // A card moved between two foundations scores nothing.
+            add = from.anchorType == CardAnchor.AnchorType.SeqSink ? 0 : vegas ? 5 : 10;
         }
         else if (from.anchorType == CardAnchor.AnchorType.SeqSink)
         {
@@ -357,6 +358,6 @@ public class Rules
 
     public int getTimeScore(int seconds)
     {
-        return seconds >= 30 ? 700000 / seconds : 0;
+        return !vegas && seconds >= 30 ? 700000 / seconds : 0;
     }
 }

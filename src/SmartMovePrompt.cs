@@ -65,7 +65,7 @@ public class SmartMovePrompt : MonoBehaviour
             }
         }
         from = anchors[1];
-        idx = from.getCardCount() - 1;
+        idx = from.getCanMovableMinIdx();
         Card top = from.getTopCard();
         for (int n = 6; n < 13; n++)
         {
@@ -140,7 +140,7 @@ public class SmartMovePrompt : MonoBehaviour
         promptCard.setHidden(card.getHidden());
         promptCard.getTrans().SetParent(transform);
         fromPos = card.getTrans().position;
-        toPos = to.layoutType == CardAnchor.Type.Row ? to.getTrans().TransformPoint(to.getCardCount() * to.cardOffset) : to.getTrans().position;
+        toPos = to.getTrans().TransformPoint(to.getNextCardPos());
         promptCard.getTrans().position = fromPos;
         flyTime = 0f;
     }

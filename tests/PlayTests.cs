@@ -115,7 +115,8 @@ public class PlayTests
         Assert.Equal(from, Pile(after, a));
         Assert.Equal(Pile(b, to).Concat(Pile(b, a)[i..]), Pile(after, to));
         Assert.Equal(Moves(b) + 1, Moves(after));
-        Assert.Equal(Math.Max(0, Math.Max(0, Score(b) + add.Value) - s.Drop), Score(after));
+        // A Vegas balance is not clamped at 0.
+        Assert.Equal(b[14].Contains('$') ? Score(b) + add.Value : Math.Max(0, Math.Max(0, Score(b) + add.Value) - s.Drop), Score(after));
     }
 
     // Runs the command and checks that the table, the score and the moves stayed as they were.
@@ -257,10 +258,17 @@ public class PlayTests
     [Fact]
     public void VegasStartsAt52DownWithLimitedPasses()
     {
-        using var s = new Session(3, "call Game startNewGame VegasMode");
+        using var s = new Session(7, "call Game startNewGame VegasMode");
         Assert.StartsWith("score $-52 | moves 0", Line(s.Board, "score"));
         Assert.EndsWith("mode VegasMode | deals left 1", Line(s.Board, "score"));
+        // A card onto a foundation earns $5, on to another foundation nothing; undo takes the $5 back.
+        Assert.StartsWith("score $-47", Line(s.Do("tap 8"), "score"));
+        Move(s, 2, 0, 3, 0);
+        Assert.StartsWith("score $-52 | moves 0", Line(s.Do("click Undo", "click Undo"), "score"));
+        // A win past 30 s earns 52 times $5 and no time bonus; the next deal waits out its animation.
+        Assert.StartsWith("score $208", Line(s.Do("wait 31", "gui AUTOPLAY", "wait 60"), "score"));
         // Deal-1: one pass through the stock.
+        s.Do("call Game startNewGame VegasMode");
         DealOut(s, 1);
         Unchanged(s, "tap 0");
         // Deal-3: three passes, counted down on the stock; undoing a turn-over gives its pass back.
@@ -288,7 +296,13 @@ public class PlayTests
         using var s = new Session(7);
         var start = s.Board;
         s.Do("tap " + TapMove(start).Value.a);
-        var dealt = Enumerable.Range(0, 24).Select(_ => Pile(s.Do("tap 0"), 1)[^1]).ToArray();
+        // Only the waste's top card moves: after 17 deals, 5H under its top 4C would take both onto 6S.
+        var dealt = Enumerable.Range(0, 24).Select(n =>
+        {
+            if (n == 17)
+                Unchanged(s, "drag 1 15 6");
+            return Pile(s.Do("tap 0"), 1)[^1];
+        }).ToArray();
         var again = s.Do("call Game restartGame");
         Assert.Equal(Piles(start), Piles(again));
         Assert.StartsWith("score 0 | moves 0 | time 00:00", Line(again, "score"));
