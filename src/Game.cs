@@ -1517,6 +1517,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         cardBackSprite = cardBackSprites[id];
         rules.deck.ChangeCardBack(cardBackSprite);
         smartPrompt.changeCardBack(cardBackSprite);
+        LocalDB.updateCardBackId(id);
     }
 
     public void changeCardFace(int id)
@@ -1530,17 +1531,20 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         red = redColors[id];
         rules.deck.ChangeCardFace(cardFaceSprite, clubSprite, diamondSprite, spadeSprite, heartSprite, black, red);
         smartPrompt.changeCardFace(cardFaceSprite, clubSprite, diamondSprite, spadeSprite, heartSprite, black, red);
+        LocalDB.updateCardFaceId(id);
     }
 
     public void changeTheme(int id)
     {
         themeSprite = themeSprites[id];
         bgTheme.sprite = themeSprite;
+        LocalDB.updateThemeId(id);
     }
 
     public void changeLanguage(int id)
     {
         if (Localization.knownLanguages != null)
             Localization.Language = Localization.knownLanguages[id];
+        LocalDB.updateLanguageId(id);
     }
 }

@@ -32,9 +32,19 @@ public static class LocalDB
         return PlayerPrefs.GetInt("CardBackId", 0);
     }
 
+    public static void updateCardBackId(int id)
+    {
+        PlayerPrefs.SetInt("CardBackId", id);
+    }
+
     public static int getCardFaceId()
     {
         return PlayerPrefs.GetInt("CardFaceId", 0);
+    }
+
+    public static void updateCardFaceId(int id)
+    {
+        PlayerPrefs.SetInt("CardFaceId", id);
     }
 
     public static int getThemeId()
@@ -42,14 +52,29 @@ public static class LocalDB
         return PlayerPrefs.GetInt("ThemeId", 0);
     }
 
+    public static void updateThemeId(int id)
+    {
+        PlayerPrefs.SetInt("ThemeId", id);
+    }
+
     public static int getLanguageId()
     {
         return PlayerPrefs.GetInt("LanguageId", 0);
     }
 
+    public static void updateLanguageId(int id)
+    {
+        PlayerPrefs.SetInt("LanguageId", id);
+    }
+
     public static bool getAutoPrompt()
     {
         return getBool("AutoPrompt", true);
+    }
+
+    public static void updateAutoPrompt(bool on)
+    {
+        setBool("AutoPrompt", on);
     }
 
     public static bool solitaireDeal3
@@ -78,6 +103,11 @@ public static class LocalDB
         get { return getBool("AllWinning", false); }
     }
 
+    public static void updateAllwinning(bool on)
+    {
+        setBool("AllWinning", on);
+    }
+
     public static Rules.RuleType lastGameType
     {
         get { return (Rules.RuleType)PlayerPrefs.GetInt("LastGameType", 0); }
@@ -98,9 +128,19 @@ public static class LocalDB
         addInt(dealKey("PlayCount", deal3), add);
     }
 
+    public static int getPlayCount(bool deal3)
+    {
+        return PlayerPrefs.GetInt(dealKey("PlayCount", deal3), 0);
+    }
+
     public static void updateGameWinCount(int add, bool deal3)
     {
         addInt(dealKey("WinCount", deal3), add);
+    }
+
+    public static int getGameWinCount(bool deal3)
+    {
+        return PlayerPrefs.GetInt(dealKey("WinCount", deal3), 0);
     }
 
     // Fastest time and fewest moves start at int.MaxValue so the first win replaces them.

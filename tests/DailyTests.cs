@@ -58,8 +58,14 @@ public class DailyTests
         Assert.Contains($"RankListDlg {{highScoreList: 1. {score} | fewestTimeList: 1. {seconds} | firstGameList: 1. {score} | fewestMovesList: 1. {moves}}}",
             Line(LastBoard(output), "dialogs:"));
 
-        // The crown is kept for the next run.
-        Assert.Contains($"= {earlier}\n", Play(data, 2, "call DailyDlg ClickNearestDay", "call LocalDB getInDailyDay"));
+        // The crown is kept for the next run; the records' dialogs show the win (played: both days, the next start's deal).
+        output = Play(data, 2, "call DailyDlg ClickNearestDay", "call LocalDB getInDailyDay", "call MsgFacade sendMsg ShowHighScoreDlg null",
+            "call MsgFacade sendMsg ShowStatisticsDlg null", "call MsgFacade sendMsg ShowTrophyRoomDlg null");
+        Assert.Contains($"= {earlier}\n", output);
+        dialogs = Line(LastBoard(output), "dialogs:");
+        Assert.Contains($"HighScoreDlg {{highScoreList: 1. {score} {Today:d} ", dialogs);
+        Assert.Contains($"{{deal1: games played 4 / games won 1 / fastest win {time} / fewest moves {moves} / high score {score} | deal3: games played 0 ", dialogs);
+        Assert.Contains($"TrophyRoomDlg {{monthList: {Today.Month}/{Today.Year}: 1 crowns, cup 0}}", dialogs);
     }
 
     [Fact]

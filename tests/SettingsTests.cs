@@ -64,6 +64,17 @@ public class SettingsTests
     }
 
     [Fact]
+    public void CardBackAndTheSettingSwitchesHoldAtTheNextStart()
+    {
+        var data = NewData();
+        Play(data, 1, "key escape", "call Game changeCardBack 2", "call SettingDlg OnAllWinning true", "call SettingDlg OnAutoPrompt false");
+        var b = Steps(Play(data, 1, "wait 20"));
+        Assert.StartsWith("looks: theme=theme0 back=back2 ", Line(b[0], "looks"));
+        Assert.Equal("mode Winning", F(b[0], 3));
+        Assert.Equal("hint: -", Line(b[1], "hint"));
+    }
+
+    [Fact]
     public void Deal3TakesEffectAtTheNextStockTapAndVegasAtTheNextDeal()
     {
         var data = NewData();
