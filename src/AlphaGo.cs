@@ -426,11 +426,11 @@ public class AlphaGo
 		int last = cardCount - 1;
 		int swapIdx = 0;
 		Deck.CardData temp = null;
-		// Slot 0 is never chosen as the last position, and Random.Range with ints excludes the
-		// upper bound, so a card is never swapped with itself.
-		while (last > 1)
+		// Random.Range with ints excludes the upper bound, so last + 1 lets a card stay where it
+		// is and every order is equally likely.
+		while (last > 0)
 		{
-			swapIdx = Random.Range(0, last);
+			swapIdx = Random.Range(0, last + 1);
 			temp = cardList[swapIdx];
 			cardList[swapIdx] = cardList[last];
 			cardList[last] = temp;

@@ -238,6 +238,7 @@ public class Card : MonoBehaviour {
             setMoveEndCallback(action);
             setParent(cAnchor.getTrans());
             trans.localPosition = pos;
+            OnMoveEndCallBack();
         }
     }
 
@@ -366,7 +367,7 @@ public class Card : MonoBehaviour {
 
     public void resetSibling() {
         if (anchor != null && trans.parent == anchor.getTrans() &&
-           trans.GetSiblingIndex() != cardIdx - 1) {
+           trans.GetSiblingIndex() != cardIdx + anchor.extraSiblingIdx) {
             // Index 3 with extraSiblingIdx 1 gives sibling position 4.
             trans.SetSiblingIndex(cardIdx + anchor.extraSiblingIdx);
         }

@@ -899,6 +899,8 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         {
             if (rules.canAutoCollect())
                 autoCollectDlg.show(null);
+            else
+                hideAutoCollectDlg();
         }
         else
             hideAutoCollectDlg();

@@ -178,20 +178,25 @@ public static class Localization
     static bool LoadDictionary(string value)
     {
         TextAsset text = Resources.Load<TextAsset>("Localization/" + value);
+        if (text == null)
+        {
+            Debug.Log(value+" is not exit!!!");
+            return false;
+        }
         string textStr = text.ToString();
         XmlDocument doc = new XmlDocument();
         // Stops the parser from fetching external DTDs or entities.
         doc.XmlResolver = null;
         doc.LoadXml(textStr);
-        // The root must be "Lang" and every child must be an element with key and value
-        // attributes.
+        // The root must be "Lang"; its child elements carry key and value attributes, and other
+        // nodes such as comments are skipped.
         XmlNode node = doc.SelectSingleNode("Lang");
         if (node == null)
         {
             Debug.Log(value+" is not exit!!!");
             return false;
         }
-        XmlNodeList list = node.ChildNodes;
+        XmlNodeList list = node.SelectNodes("*");
         string key = string.Empty;
         string val = string.Empty;
         // This fills the shared current dictionary in place, replacing whatever it held.

@@ -183,7 +183,7 @@ public class PlayTests
     [Fact]
     public void DragsDropOnlyWhereTheRulesAllow()
     {
-        using var s = new Session(7, Played);
+        using var s = new Session(2, Played);
         // A foundation card dropped on a column costs 15; dropped straight back, reversing that move,
         // it earns nothing (Game.CalScore).
         var b = s.Board;

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 using static Harness;
@@ -61,6 +63,19 @@ public class SettingsTests
         string[] Labels(string[] x) => Line(x, "bottom")[8..].Split(" | ")[0].Split(' ');
         Assert.Equal(7, Labels(b[5]).Length);
         Assert.Empty(Labels(b[4]).Intersect(Labels(b[5])));
+        // Without one language's table the others still load, and choosing it keeps the labels.
+        var table = Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", "Hindi.xml");
+        File.Move(table, table + ".off");
+        try
+        {
+            var h = Steps(Play(NewData(), 1, "call Game changeLanguage 3", "call Game changeLanguage 4"));
+            Assert.Equal(Labels(b[1]), Labels(h[1]));
+            Assert.Empty(Labels(h[1]).Intersect(Labels(h[2])));
+        }
+        finally
+        {
+            File.Move(table + ".off", table);
+        }
     }
 
     [Fact]
