@@ -262,7 +262,9 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                 highScoreDlg.hide(null);
                 break;
             case MsgDefine.MsgID.ShowNewRecordDlg:
-                newRecordDlg.onClose();
+                // Closed by its own button it has already dealt the next game.
+                if (newRecordDlg.gameObject.activeSelf)
+                    newRecordDlg.onClose();
                 break;
             case MsgDefine.MsgID.ShowSettingDlg:
                 settingDlg.hide(null);
@@ -271,7 +273,8 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                 statisticsDlg.hide(null);
                 break;
             case MsgDefine.MsgID.ShowWinDlg:
-                winDlg.onClose();
+                if (winDlg.gameObject.activeSelf)
+                    winDlg.onClose();
                 break;
             case MsgDefine.MsgID.ShowDailyDlg:
                 dailyDlg.OnClose();
@@ -377,7 +380,9 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                         }
                         smartPrompt.SetCanNote();
                         AudioPlayer.instance.playSound(Global.GameSound.flingcard1.ToString());
-                        changeState(GameState.None);
+                        // A tap that ends the game leaves it won.
+                        if (curState != GameState.Win)
+                            changeState(GameState.None);
                         return;
                     }
                     else

@@ -319,14 +319,27 @@ public class PlayTests
     {
         using var s = new Session(1, "call Game startNewGame Winning");
         Unchanged(s, "click AutoCollect");
-        s.Do("gui AUTOPLAY");
-        for (int n = 0; n < 500 && (Pile(s.Board, 0).Length + Pile(s.Board, 1).Length > 0 || Piles(s.Board).Contains("##")); n++)
-            s.Do("wait 0.05");
-        var b = s.Do("gui AUTOPLAY");
+        var b = AllFaceUp(s);
         Assert.Contains("DailogDlg", Line(b, "dialogs"));
         var won = s.Do("click AutoCollect", "wait 5");
         AssertWon(won);
         Assert.DoesNotContain("DailogDlg", Line(won, "dialogs"));
+        // Won by taps instead, the game stays won: a later tap starts neither the clock nor the score timer.
+        using var t = new Session(1, "call Game startNewGame Winning");
+        AllFaceUp(t);
+        for (int n = 0; n < 52 && TapMove(t.Board) is var (a, _); n++)
+            t.Do("tap " + a);
+        AssertWon(t.Board);
+        Assert.Equal(Line(t.Board, "score"), Line(t.Do("tap 0", "wait 30"), "score"));
+    }
+
+    // Auto plays until the stock and waste are empty and every card is face up, then stops it.
+    static string[] AllFaceUp(Session s)
+    {
+        s.Do("gui AUTOPLAY");
+        for (int n = 0; n < 500 && (Pile(s.Board, 0).Length + Pile(s.Board, 1).Length > 0 || Piles(s.Board).Contains("##")); n++)
+            s.Do("wait 0.05");
+        return s.Do("gui AUTOPLAY");
     }
 
     [Fact]
