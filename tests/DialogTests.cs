@@ -78,10 +78,11 @@ public class DialogTests
     [Fact]
     public void WinEndsWithAllClearedThenNewRecordDlgWhoseEscapeDeals()
     {
-        AssertWinEnds(Play(NewData(), 5, new[] { "key escape", "gui AUTOPLAY" }.Concat(Seconds).Append("key escape").ToArray()), "NewRecordDlg");
+        var win = new[] { "key escape", "gui AUTOPLAY" }.Concat(Seconds);
+        AssertWinEnds(Play(NewData(), 5, win.Append("key escape").ToArray()), "NewRecordDlg");
         // Closed by its own button it deals too; Escape then no longer deals but saves the next game.
         var data = NewData();
-        Play(data, 5, new[] { "key escape", "gui AUTOPLAY" }.Concat(Seconds).Concat(new[] { "call NewRecordDlg onClose", "tap 0", "key escape", "key escape" }).ToArray());
+        Play(data, 5, win.Concat(new[] { "call NewRecordDlg onClose", "tap 0", "key escape", "key escape" }).ToArray());
         Assert.Contains("moves 1 |", Line(Steps(Play(data, 5))[0], "score"));
     }
 
