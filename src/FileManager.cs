@@ -62,7 +62,7 @@ public class FileManager
         // The file name is the rule type's name, then id, then the literal "True", under
         // persistentDataPath/Daily.
         string cardjson = FileManager.LoadFile(Application.persistentDataPath, "Daily", type.ToString() + id+"True");
-        Deck.CardData[] cardDataArray = LitJsonX.JsonMapper.ToObject<Deck.CardData[]>(cardjson);
+        Deck.CardData[] cardDataArray = LitJson.JsonMapper.ToObject<Deck.CardData[]>(cardjson);
         return cardDataArray;
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using LitJsonX;
+using LitJson;
 
 public class Global : MonoBehaviour
 {

@@ -17,7 +17,7 @@ public class RankListDlg : BaseUI
 
     public static Entry[] parse(string json)
     {
-        return LitJsonX.JsonMapper.ToObject<Entry[]>(json);
+        return LitJson.JsonMapper.ToObject<Entry[]>(json);
     }
 
     private static string lines(string json)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LitJsonX;
+using LitJson;
 using Random = UnityEngine.Random;
 
 /// <summary>
