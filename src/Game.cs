@@ -69,7 +69,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
     private string jsonDataStr;
     private bool victoryLoaded = false;
     private DailyOfMonthData dailyData;
-    private bool canhint = true;
+    private bool anyCardMoving = true;
     private Coroutine reduceScoreTimer;
     private Coroutine autoPromptTimer;
     private int touchcount;
@@ -148,12 +148,12 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
     {
         for (int i = 0; i < 4; i++)
         {
-            var ano = cardAnchors[i + 2];
-            for (int j = 1; j <= 13; j++)
+            var anchor = cardAnchors[i + 2];
+            for (int j = Card.ACE; j <= Card.KING; j++)
             {
                 var card = getCard();
                 card.init(j, i);
-                ano.addCard(card);
+                anchor.addCard(card);
             }
         }
     }
@@ -521,13 +521,13 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
             case "Hint":
                 AudioPlayer.instance.playSound(Global.GameSound.button.ToString());
                 {
-                    canhint = false;
+                    anyCardMoving = false;
                     // Hints are allowed only when none of the cards is moving.
                     for (int i = 0; i < cards.Length; i++)
                     {
-                        canhint = canhint || cards[i].IsMoving;
+                        anyCardMoving = anyCardMoving || cards[i].IsMoving;
                     }
-                    if (!canhint)
+                    if (!anyCardMoving)
                     {
                         restartCheckAutoPromptTimer();
                         smartPrompt.showSmartMovePrompt();
@@ -891,8 +891,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
 
     public Card getCard()
     {
-        Card newCard = (Card)Instantiate(instance.cardPrefab);
-        return newCard;
+        return Instantiate(instance.cardPrefab);
     }
 
 
@@ -989,7 +988,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
     /// Plays a chosen win animation and variant; it records a new best but does not add the time
     /// bonus or clear the save.
     /// </summary>
-    public void Complete(int i, int j)
+    public void Complete(int type, int subType)
     {
         moveHistory.Clear();
         undoStorage.Clear();
@@ -999,7 +998,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         checkNewRecord();
 
         Time.timeScale = 1f;
-        CreateAnimation((AnimatorCtrl.Type)i, j);
+        CreateAnimation((AnimatorCtrl.Type)type, subType);
     }
 
     public void OnCompleteEnd()
@@ -1030,15 +1029,15 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
         }
     }
 
-    void CreateAnimation(AnimatorCtrl.Type type, int j)
+    void CreateAnimation(AnimatorCtrl.Type type, int subType)
     {
         switch (type)
         {
             case AnimatorCtrl.Type.Circle:
-                AnimatorCtrl.Instance.Create(AnimatorCtrl.Type.Circle, animatorAnchor, solitaireCardAnchors, OnCompleteEnd, (CircleAnimator.Type)j, 52, AnimationTester._instance.center);
+                AnimatorCtrl.Instance.Create(AnimatorCtrl.Type.Circle, animatorAnchor, solitaireCardAnchors, OnCompleteEnd, (CircleAnimator.Type)subType, 52, AnimationTester._instance.center);
                 break;
             case AnimatorCtrl.Type.FourCircle:
-                AnimatorCtrl.Instance.Create(AnimatorCtrl.Type.FourCircle, animatorAnchor, solitaireCardAnchors, OnCompleteEnd, (FourCircleAnimator.Type)j, 52, AnimationTester._instance.centers);
+                AnimatorCtrl.Instance.Create(AnimatorCtrl.Type.FourCircle, animatorAnchor, solitaireCardAnchors, OnCompleteEnd, (FourCircleAnimator.Type)subType, 52, AnimationTester._instance.centers);
                 break;
             case AnimatorCtrl.Type.ArchimedeanSpiralAnimator:
                 AnimatorCtrl.Instance.Create(AnimatorCtrl.Type.ArchimedeanSpiralAnimator, animatorAnchor, solitaireCardAnchors, OnCompleteEnd, 52);
@@ -1303,24 +1302,24 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                     {
                         day = new DateTime(dailyData.year, dailyData.month, LocalDB.getInDailyDay()).DayOfYear - 214 + 1;
                     }
-                    var scoreQuil = 0;
+                    var replyCount = 0;
                     Action<string> highscoreAction = (string json) =>
                     {
                         dailyVictoryDlg.SetBestScoreInfo(json);
-                        scoreQuil++;
-                        victoryLoaded = scoreQuil == 3;
+                        replyCount++;
+                        victoryLoaded = replyCount == 3;
                     };
                     Action<string> bestMove = (string json) =>
                     {
                         dailyVictoryDlg.SetBestMoveInfo(json);
-                        scoreQuil++;
-                        victoryLoaded = scoreQuil == 3;
+                        replyCount++;
+                        victoryLoaded = replyCount == 3;
                     };
                     Action<string> bestTime = (string json) =>
                     {
                         dailyVictoryDlg.SetBestTimeInfo(json);
-                        scoreQuil++;
-                        victoryLoaded = scoreQuil == 3;
+                        replyCount++;
+                        victoryLoaded = replyCount == 3;
                     };
                     IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_HIGHSCORE_NAME + day, 0, 1, false, highscoreAction);
                     IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_FEWESTMOVES_NAME + day, 0, 1, true, bestMove);
@@ -1352,34 +1351,34 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                     }
                     // The loading indicator is hidden when the fourth of the four leaderboard
                     // replies arrives.
-                    var quit = 0;
+                    var replyCount = 0;
                     Action<string> highscoreAction = (string json) =>
                     {
                         rankListDlg.SetHighScoreRankInfo(json);
-                        quit++;
-                        dailyDlg.HideLoading(quit == 4);
+                        replyCount++;
+                        dailyDlg.HideLoading(replyCount == 4);
                     };
-                    Action<string> bestMove = (string json) =>
+                    Action<string> fewestTime = (string json) =>
                     {
                         rankListDlg.SetFewestTimeRankInfo(json);
-                        quit++;
-                        dailyDlg.HideLoading(quit == 4);
+                        replyCount++;
+                        dailyDlg.HideLoading(replyCount == 4);
                     };
-                    Action<string> bestTime = (string json) =>
+                    Action<string> firstGame = (string json) =>
                     {
                         rankListDlg.SetFirstGameRankInfo(json);
-                        quit++;
-                        dailyDlg.HideLoading(quit == 4);
+                        replyCount++;
+                        dailyDlg.HideLoading(replyCount == 4);
                     };
                     Action<string> fewestMove = (string json) =>
                     {
                         rankListDlg.SetFewestMovesRankInfo(json);
-                        quit++;
-                        dailyDlg.HideLoading(quit == 4);
+                        replyCount++;
+                        dailyDlg.HideLoading(replyCount == 4);
                     };
                     IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_HIGHSCORE_NAME + day, 0, 20, false, highscoreAction);
-                    IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_SHORTTIME_NAME + day, 0, 1, true, bestMove);
-                    IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_FIRSTGAME_NAME + day, 0, 20, false, bestTime);
+                    IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_SHORTTIME_NAME + day, 0, 1, true, fewestTime);
+                    IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_FIRSTGAME_NAME + day, 0, 20, false, firstGame);
                     IvyCloud.Instance.RequestCloudLeaderBoardsData(Global.RANK_DATA_FEWESTMOVES_NAME + day, 0, 20, true, fewestMove);
                 }
                 break;
@@ -1406,7 +1405,7 @@ public class Game : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDrag
                 break;
         }
     }
-    public bool GetVivtoryLoaded()
+    public bool GetVictoryLoaded()
     {
         return victoryLoaded;
     }
