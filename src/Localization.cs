@@ -134,7 +134,6 @@ public static class Localization
             // The first assignment loads every enum-named table before any selection happens.
             if (!hasLocalization)
             {
-                string[] languages = knownLanguages;
                 LoadAllDictionarys(knownLanguages);
                 hasLocalization = true;
             }
@@ -150,7 +149,7 @@ public static class Localization
     /// <summary>
     /// 当前语言字典，key-value
     /// </summary>
-    static Dictionary<string, string> mOldLanguageDic = new Dictionary<string, string>();
+    static Dictionary<string, string> mCurLanguageDic = new Dictionary<string, string>();
     /// <summary>
     /// 加载的所有语言字典
     /// </summary>
@@ -164,9 +163,9 @@ public static class Localization
         {
             return string.Empty;
         }
-        if (mOldLanguageDic.ContainsKey(key))
+        if (mCurLanguageDic.ContainsKey(key))
         {
-            return mOldLanguageDic[key];
+            return mCurLanguageDic[key];
         }
         Debug.Log(mLanguage + "has not the key --" + key);
         return string.Empty;
@@ -200,7 +199,7 @@ public static class Localization
         string key = string.Empty;
         string val = string.Empty;
         // This fills the shared current dictionary in place, replacing whatever it held.
-        mOldLanguageDic.Clear();
+        mCurLanguageDic.Clear();
         for (int i = 0; i < list.Count; i++)
         {
             XmlElement element = (XmlElement)list[i];
@@ -210,7 +209,7 @@ public static class Localization
             {
                 // A repeated key makes Add throw; the first value is kept and later ones are
                 // dropped.
-                mOldLanguageDic.Add(key, val);
+                mCurLanguageDic.Add(key, val);
             }
             catch (System.Exception)
             {
@@ -226,13 +225,13 @@ public static class Localization
     {
         if (mAllLanguageDic.ContainsKey(value))
         {
-            mOldLanguageDic = mAllLanguageDic[value];
+            mCurLanguageDic = mAllLanguageDic[value];
         }
         else
         {
             if (LoadDictionary(value))
             {
-                mAllLanguageDic.Add(value, mOldLanguageDic);
+                mAllLanguageDic.Add(value, mCurLanguageDic);
             }
         }
         // Refreshes all registered labels even if loading failed.
@@ -261,10 +260,9 @@ public static class Localization
                 if (!mAllLanguageDic.ContainsKey(values[i]))
                 {
                     // A copy is required because the next LoadDictionary call clears
-                    // mOldLanguageDic; without it every cached language would share one
+                    // mCurLanguageDic; without it every cached language would share one
                     // dictionary.
-                    Dictionary<string, string> empDict = new Dictionary<string, string>(mOldLanguageDic);
-                    mAllLanguageDic.Add(values[i], empDict);
+                    mAllLanguageDic.Add(values[i], new Dictionary<string, string>(mCurLanguageDic));
                 }
                 else
                 {
