@@ -92,11 +92,11 @@ public class AlphaGo
 			{
 				if (startSeq == CardAnchor.StartSeq.King)
 				{
-					return card.value == 13;
+					return card.value == Card.KING;
 				}
 				if (startSeq == CardAnchor.StartSeq.Ace)
 				{
-					return card.value == 1;
+					return card.value == Card.ACE;
 				}
 				return true;
 			}
@@ -373,16 +373,14 @@ public class AlphaGo
 	{
 		cardCount = decks * 13 * suits;
 		cardList = new Deck.CardData[cardCount];
-		Deck.CardData card = null;
 		for (int i = 0; i < decks; i++)
 		{
 			for (int j = 0; j < 13; j++)
 			{
 				for (int k = 0; k < 4; k++)
 				{
-					card = new Deck.CardData(j + 1, k);
 					// The inner loop always runs 4 suits, so the index only fits when suits is 4.
-					cardList[i * suits * 13 + suits * j + k] = card;
+					cardList[i * suits * 13 + suits * j + k] = new Deck.CardData(j + 1, k);
 				}
 			}
 		}
@@ -392,15 +390,13 @@ public class AlphaGo
 	{
 		cardCount = decks * 13 * suits;
 		cardList = new Deck.CardData[cardCount];
-		Deck.CardData card = null;
 		for (int i = 0; i < decks; i++)
 		{
 			for (int j = 0; j < suits; j++)
 			{
 				for (int k = 0; k < 13; k++)
 				{
-					card = new Deck.CardData(k + 1, j);
-					cardList[i * suits * 13 + j * 13 + k] = card;
+					cardList[i * suits * 13 + j * 13 + k] = new Deck.CardData(k + 1, j);
 				}
 			}
 		}
@@ -490,7 +486,7 @@ public class AlphaGo
 		// Each failed attempt recurses, so canGoMaxCount also bounds the recursion depth.
 		if (goCount > canGoMaxCount)
 		{
-			Debug.LogError((object)("I'm so sorry, I was do my best... at goCount: " + goCount + ", moveCount: " + moveCount));
+			Debug.LogError("I'm so sorry, I was do my best... at goCount: " + goCount + ", moveCount: " + moveCount);
 			return;
 		}
 		goCount++;

@@ -196,7 +196,7 @@ public class CardAnchor : MonoBehaviour
         Card top = getTopCard();
         if (top == null)
         {
-            return startSeq == StartSeq.King ? card.getValue() == 13 : startSeq != StartSeq.Ace || card.getValue() == 1;
+            return startSeq == StartSeq.King ? card.getValue() == Card.KING : startSeq != StartSeq.Ace || card.getValue() == Card.ACE;
         }
         return follows(top, card);
     }

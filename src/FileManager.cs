@@ -22,12 +22,12 @@ public class FileManager
             Directory.CreateDirectory(path + "/" + sub);
         }
         StreamWriter sw ;
-        FileInfo t = new FileInfo(path + "/" + sub + "/" + name + ".txt");
+        FileInfo file = new FileInfo(path + "/" + sub + "/" + name + ".txt");
         // An existing file is never overwritten; the call logs and returns, leaving the old
         // contents in place.
-        if (!t.Exists)
+        if (!file.Exists)
         {
-            sw = t.CreateText();
+            sw = file.CreateText();
         }
         else
         {
@@ -62,7 +62,6 @@ public class FileManager
         // The file name is the rule type's name, then id, then the literal "True", under
         // persistentDataPath/Daily.
         string cardjson = FileManager.LoadFile(Application.persistentDataPath, "Daily", type.ToString() + id+"True");
-        Deck.CardData[] cardDataArray = LitJson.JsonMapper.ToObject<Deck.CardData[]>(cardjson);
-        return cardDataArray;
+        return LitJson.JsonMapper.ToObject<Deck.CardData[]>(cardjson);
     }
 }
