@@ -59,8 +59,7 @@ public class AnimatorCtrl : MonoBehaviour
 				_instance = (AnimatorCtrl)UnityEngine.Object.FindObjectOfType(typeof(AnimatorCtrl));
 				if (_instance == null)
 				{
-					GameObject gameObject = new GameObject("AnimatorCtrl");
-					_instance = gameObject.AddComponent<AnimatorCtrl>();
+					_instance = new GameObject("AnimatorCtrl").AddComponent<AnimatorCtrl>();
 				}
 			}
 			return _instance;
@@ -76,10 +75,10 @@ public class AnimatorCtrl : MonoBehaviour
 		switch (type)
 		{
 		case Type.Circle:
-			curAnimator = new CircleAnimator((CircleAnimator.Type)(int)args[0], (int)args[1], (Vector2)args[2]);
+			curAnimator = new CircleAnimator((CircleAnimator.Type)args[0], (int)args[1], (Vector2)args[2]);
 			break;
 		case Type.FourCircle:
-			curAnimator = new FourCircleAnimator((FourCircleAnimator.Type)(int)args[0], (int)args[1], (Vector2[])args[2]);
+			curAnimator = new FourCircleAnimator((FourCircleAnimator.Type)args[0], (int)args[1], (Vector2[])args[2]);
 			break;
 		case Type.ArchimedeanSpiralAnimator:
 			curAnimator = new ArchimedeanSpiralAnimator((int)args[0]);
@@ -88,11 +87,11 @@ public class AnimatorCtrl : MonoBehaviour
 		SetState(State.Start);
 	}
 
-	public void InitCards(CardAnchor[] anchors, int start, int num)
+	public void InitCards(CardAnchor[] anchors, int start, int anchorCount)
 	{
-		suits = new int[num];
-		cards = new Card[num * 13];
-		for (int i = 0; i < num; i++)
+		suits = new int[anchorCount];
+		cards = new Card[anchorCount * 13];
+		for (int i = 0; i < anchorCount; i++)
 		{
 			CardAnchor cardAnchor = anchors[i + start];
 			List<Card> allCards = cardAnchor.getAllCards();

@@ -62,23 +62,23 @@ public class ArchimedeanSpiralAnimator : BaseAnimator
 			if (Time.time > startTimes[i])
 			{
 				clamp = Clamp(i);
-				ctrl.cards[i].transform.localPosition = ArchimedeanSpiral(clamp * (float)time, curve.Evaluate(clamp) * radius);
+				ctrl.cards[i].transform.localPosition = ArchimedeanSpiral(clamp * time, curve.Evaluate(clamp) * radius);
 			}
 		}
 	}
 
-	private Vector3 ArchimedeanSpiral(float time, float arg1)
+	private Vector3 ArchimedeanSpiral(float turns, float scale)
 	{
-		Vector3 zero = Vector3.zero;
-		float num = arg1 * (1f + time);
-		zero.x = num * Mathf.Cos(time * 2f * PI);
-		zero.y = num * Mathf.Sin(time * 2f * PI);
-		return zero;
+		Vector3 point = Vector3.zero;
+		float distance = scale * (1f + turns);
+		point.x = distance * Mathf.Cos(turns * 2f * PI);
+		point.y = distance * Mathf.Sin(turns * 2f * PI);
+		return point;
 	}
 
 	private float Clamp(int id)
 	{
-		float num = Time.time - startTimes[id];
+		float elapsed = Time.time - startTimes[id];
 		float result = 0f;
 		switch (wrapmode)
 		{
@@ -86,13 +86,13 @@ public class ArchimedeanSpiralAnimator : BaseAnimator
 		case WrapMode.Once:
 			// Once mode is not capped, so the value keeps growing past 1 and the card keeps
 			// spiralling outward until End.
-			result = num / (float)time;
+			result = elapsed / time;
 			break;
 		case WrapMode.Loop:
-			result = Mathf.Repeat(num, time) / (float)time;
+			result = Mathf.Repeat(elapsed, time) / time;
 			break;
 		case WrapMode.PingPong:
-			result = Mathf.PingPong(num, time) / (float)time;
+			result = Mathf.PingPong(elapsed, time) / time;
 			break;
 		}
 		return result;
@@ -118,7 +118,7 @@ public class ArchimedeanSpiralAnimator : BaseAnimator
 		}
 		// Ends when the last card is halfway through its cycle; with time 5 that is 2.5 seconds
 		// after it starts.
-		if (Time.time > startTimes[count - 1] + (float)time * 0.5f)
+		if (Time.time > startTimes[count - 1] + time * 0.5f)
 		{
 			ctrl.SetState(AnimatorCtrl.State.End);
 		}

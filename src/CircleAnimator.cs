@@ -64,15 +64,15 @@ public class CircleAnimator : BaseAnimator
         {
             // Card i starts (i + 1) steps clockwise from up; with 4 cards, at 90, 180, 270 and 360
             // degrees.
-            Vector2 temp = Quaternion.Euler(0, 0, -deltaAngle * (i + 1)) * Vector3.up;
+            Vector2 dir = Quaternion.Euler(0, 0, -deltaAngle * (i + 1)) * Vector3.up;
             
             if (type == Type.RotateSelf2)
             {
-                transInfoLists[i] = new TransInfo(temp * radius+center, new Vector3(0, 180, deltaAngle*(i+1)));
+                transInfoLists[i] = new TransInfo(dir * radius+center, new Vector3(0, 180, deltaAngle*(i+1)));
             }
             else
             {
-                transInfoLists[i] = new TransInfo(temp * radius+center, new Vector3(0, 180, -deltaAngle*(i+1)));
+                transInfoLists[i] = new TransInfo(dir * radius+center, new Vector3(0, 180, -deltaAngle*(i+1)));
             }
         }
 
