@@ -3,7 +3,7 @@ using System.Linq;
 using Xunit;
 using static Harness;
 
-// Issue 5: dialogs by message, button and Escape; the hint; the bottom bar; the end of a won game.
+// Dialogs by message, button and Escape; the hint; the bottom bar; the end of a won game.
 public class DialogTests
 {
     static string[] Dialogs(string[] b) => Line(b, "dialogs: ")[9..].Split("; ").Select(d => d.Split(' ')[0]).ToArray();

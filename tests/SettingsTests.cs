@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 using static Harness;
 
-// Issue 4: save and resume, records, looks, deal and Vegas settings, the score and hint timers.
+// Save and resume, records, looks, deal and Vegas settings, the score and hint timers.
 public class SettingsTests
 {
     // A field of the score line: 0 score, 1 moves, 2 time, 3 mode, 4 deals left.
